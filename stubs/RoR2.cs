@@ -236,6 +236,7 @@ namespace RoR2
 			Action init = () =>
 			{
 				var defs = new List<CostTypeDef> { new CostTypeDef { name = "Money" }, BossItem() };
+				// Entered before the additional entries too, since those read BossItem's definition.
 				_costTypeDefs = defs.ToArray();
 				modHelper.getAdditionalEntries?.Invoke(defs);
 				_costTypeDefs = defs.ToArray();

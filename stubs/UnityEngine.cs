@@ -89,7 +89,6 @@ namespace UnityEngine
 
 	public struct Color32
 	{
-		public byte r, g, b, a;
 	}
 }
 
