@@ -14,7 +14,7 @@ namespace LunarPrinter.Compatibility
         /// first read.
         /// </summary>
         internal static bool Enabled =>
-            (bool)(_enabled ??= BepInEx.Bootstrap.Chainloader.PluginInfos.ContainsKey("Zalrodex.Lunar_Scrap"));
+            _enabled ??= BepInEx.Bootstrap.Chainloader.PluginInfos.ContainsKey("Zalrodex.Lunar_Scrap");
 
         internal static void ChangeLunarScrapDescription()
         {

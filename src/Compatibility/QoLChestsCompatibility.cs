@@ -12,7 +12,7 @@ namespace LunarPrinter.Compatibility
 		/// Cached after the first check of the loaded plugin list.
 		/// </summary>
 		internal static bool Enabled =>
-			(bool)(_enabled ??= BepInEx.Bootstrap.Chainloader.PluginInfos.ContainsKey("Faust.QoLChests"));
+			_enabled ??= BepInEx.Bootstrap.Chainloader.PluginInfos.ContainsKey("Faust.QoLChests");
 
 		// Loading Addressables asset pre-emptively causes errors e.g. Mini Marauder
 		[MethodImpl(MethodImplOptions.NoInlining)]
