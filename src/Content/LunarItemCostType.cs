@@ -89,13 +89,11 @@ namespace LunarPrinter.Content
 					return false;
 				}
 
-				var cost = context.cost;
-
 				var totalLunarItemCount = 0;
 				for (var i = 0; i < ItemCatalog.lunarItemList.Count; i++)
 				{
 					totalLunarItemCount += inventory.GetItemCountPermanent(ItemCatalog.lunarItemList[i]);
-					if (totalLunarItemCount >= cost)
+					if (totalLunarItemCount >= context.cost)
 					{
 						return true;
 					}
