@@ -136,10 +136,10 @@ namespace LunarPrinter.Content
 					continue;
 				}
 
-				var totalLunarItemCount = inventory.GetItemCountPermanent(itemIndex);
+				var itemCount = inventory.GetItemCountPermanent(itemIndex);
 
 				// Each owned copy is added once, so the random pick is weighted by stack size.
-				for (var i = 0; i < totalLunarItemCount; i++)
+				for (var i = 0; i < itemCount; i++)
 				{
 					potentialTransformations.Add(itemIndex);
 				}
@@ -150,11 +150,11 @@ namespace LunarPrinter.Content
 				// For example, with a cost of 3, 1 other item, and 5 of the avoided item, 2 of the
 				// avoided item are added.
 				var missingCount = context.cost - potentialTransformations.Count;
-				var count = avoidedItemIndex != ItemIndex.None
+				var avoidedItemCount = avoidedItemIndex != ItemIndex.None
 					? inventory.GetItemCountPermanent(avoidedItemIndex)
 					: 0;
 
-				for (var i = 0; i < System.Math.Min(missingCount, count); i++)
+				for (var i = 0; i < System.Math.Min(missingCount, avoidedItemCount); i++)
 				{
 					potentialTransformations.Add(avoidedItemIndex);
 				}
