@@ -1,7 +1,6 @@
 using BepInEx;
 using BepInEx.Configuration;
 using LunarPrinter.Compatibility;
-using LunarPrinter.Content;
 using R2API.Utils;
 
 namespace LunarPrinter

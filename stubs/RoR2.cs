@@ -1,4 +1,4 @@
-// Stand-in for the game (RoR2, RoR2.Items, RoR2.ExpansionManagement and the hook events of On.RoR2):
+// Stand-in for the game (RoR2, RoR2.Items and the hook events of On.RoR2):
 // plain types with the members that the plug-in and its host call, and the base-game assets that the
 // plug-in loads, as blank placeholders under their keys.
 using System;
@@ -354,14 +354,6 @@ namespace RoR2.Items
 		public static void OnNonMoneyPurchase(CostTypeDef.PayCostContext context)
 		{
 		}
-	}
-}
-
-namespace RoR2.ExpansionManagement
-{
-	// Nothing here is called; the type only gives the namespace that the plug-in names.
-	public class ExpansionDef : ScriptableObject
-	{
 	}
 }
 

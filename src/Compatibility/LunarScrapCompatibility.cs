@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using LunarScrap.Content;
-using R2API;
 using RoR2;
 using Inventory = RoR2.Inventory;
 

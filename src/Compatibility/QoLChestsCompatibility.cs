@@ -1,7 +1,6 @@
 using System.Runtime.CompilerServices;
 using Faust.QoLChests.Api;
 using Faust.QoLChests.Handlers;
-using LunarPrinter.Content;
 
 namespace LunarPrinter.Compatibility
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using LunarPrinter.Compatibility;
 using RoR2;
 using RoR2.Items;
-using UnityEngine;
 using Inventory = RoR2.Inventory;
 
 namespace LunarPrinter.Content

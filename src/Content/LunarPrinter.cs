@@ -1,7 +1,6 @@
 using LunarPrinter.Compatibility;
 using R2API;
 using RoR2;
-using RoR2.ExpansionManagement;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using DirectorAPI = R2API.DirectorAPI;
